@@ -154,20 +154,20 @@ namespace KNmPxicbBD
         /// </summary>
         public object AS_DataRequest(string ProviderName, object Data)
         {
-            object[] parms;
-
-            if (!(Data is DBNull))
-                parms = (object[])Data;
-            else
-            {
-                // DBNull is sent as { "" }, so the service never receives a null array from this
-                // path.
-                parms = new object[1];
-                parms[0] = "";
-            }
+            object[] parms = null;
 
             try
             {
+                if (!(Data is DBNull))
+                    parms = (object[])Data;
+                else
+                {
+                    // DBNull is sent as { "" }, so the service never receives a null array from this
+                    // path.
+                    parms = new object[1];
+                    parms[0] = "";
+                }
+
                 return com.AS_DataRequest(ProviderName, (object[])parms);
             }
             catch (System.ServiceModel.FaultException e)

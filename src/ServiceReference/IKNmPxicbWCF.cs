@@ -19,6 +19,7 @@ namespace KNmPxicbBD.ServiceReference {
         object AS_DataRequest(string ProviderName, object[] Data);
         
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKNmPxicbWCF/AS_GetProviderNames", ReplyAction="http://kactus/IKNmPxicbWCF/AS_GetProviderNamesResponse")]
+        [System.ServiceModel.ServiceKnownTypeAttribute(typeof(object[]))]
         object AS_GetProviderNames();
         
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKNmPxicbWCF/AS_GetParams", ReplyAction="http://kactus/IKNmPxicbWCF/AS_GetParamsResponse")]
