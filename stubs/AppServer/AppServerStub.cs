@@ -11,10 +11,11 @@ using KNmPxicbBD.ServiceReference;
 namespace AppServer
 {
     /// <summary>
-    /// One instance per session. Rows and params are kept per provider name and shared by all
-    /// sessions; every call but ProgramLogin needs a session that has logged in.
+    /// One instance per session. Rows and params (the last that AS_GetRecords or AS_Execute sent) are
+    /// kept per provider name and shared by all sessions; every call but ProgramLogin needs a session
+    /// that has logged in.
     /// </summary>
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class AppServerStub : IKNmPxicbWCF
     {
         static readonly Dictionary<string, List<object>> g_rows = new Dictionary<string, List<object>>();
