@@ -168,9 +168,15 @@ namespace AppServer
         {
             VerificaLogin();
             string sentencia = Convert.ToString(pDataIN[0]);
-            pDataOUT = sentencia == "" ? null : new object[] { sentencia };
-            pStError = sentencia == "" ? "La sentencia SQL esta vacia" : "";
-            return sentencia == "" ? 1 : 0;
+            if (sentencia == "")
+            {
+                pDataOUT = null;
+                pStError = "La sentencia SQL esta vacia";
+                return 1;
+            }
+            pDataOUT = new object[] { sentencia };
+            pStError = "";
+            return 0;
         }
     }
 }
