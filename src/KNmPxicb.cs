@@ -38,9 +38,10 @@ namespace KNmPxicbBD
             // the old channel had.
             int ProgramLoginResult = ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
 
-            // A result of 1 is treated as a failed login and stops the retry; any other value lets
-            // the retried call go ahead.
-            if (ProgramLoginResult == 1)
+            // A result of 1, or the integer 0 that ProgramLogin leaves in g_data_out after a
+            // communication failure or timeout, is a failed login and stops the retry; any other
+            // result lets the retried call go ahead.
+            if (ProgramLoginResult == 1 || g_data_out is int)
             {
                 throw new COMException( g_Txterror);
             }
@@ -582,7 +583,9 @@ namespace KNmPxicbBD
 
             var wrapper = new ServiceWrapper<ServiceReference.IKNmPxicbWCF>(valueA, valueB);
 
-            // The old channel is replaced without being closed or aborted.
+            // The old channel is aborted before it is replaced, which releases its connection and
+            // session; Close would throw on a faulted channel.
+            if (com != null) ((System.ServiceModel.IClientChannel)com).Abort();
             com = wrapper.Channel;
 
         }
