@@ -169,7 +169,7 @@ namespace KNmPxicbBD
                     parms[0] = "";
                 }
 
-                return com.AS_DataRequest(ProviderName, (object[])parms);
+                return com.AS_DataRequest(ProviderName, parms);
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -180,7 +180,7 @@ namespace KNmPxicbBD
                 // Only communication failures are retried here; a timeout is reported with the
                 // inactivity message.
                 InicializaServer();
-                return com.AS_DataRequest(ProviderName, (object[])parms);
+                return com.AS_DataRequest(ProviderName, parms);
             }
             catch (System.TimeoutException e)
             {
