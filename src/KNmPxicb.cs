@@ -238,9 +238,9 @@ namespace KNmPxicbBD
             {
                 throw new COMException(e.GetType().FullName + Message);
             }
-            catch (Exception exception1)
+            catch (Exception exception)
             {
-                throw new COMException(exception1.GetType().FullName + exception1.Message);
+                throw new COMException(exception.GetType().FullName + exception.Message);
             }
         }
 
@@ -263,9 +263,9 @@ namespace KNmPxicbBD
             {
                 throw new COMException(e.GetType().FullName + Message);
             }
-            catch (Exception exception1)
+            catch (Exception exception)
             {
-                throw new COMException(exception1.GetType().FullName + exception1.Message);
+                throw new COMException(exception.GetType().FullName + exception.Message);
             }
         }
 
@@ -283,17 +283,17 @@ namespace KNmPxicbBD
             {
                 throw new COMException(exception.Message);
             }
-            catch (System.ServiceModel.CommunicationException exception1)
+            catch (System.ServiceModel.CommunicationException exception)
             {
-                throw new COMException(exception1.Message);
+                throw new COMException(exception.Message);
             }
             catch (System.TimeoutException exc)
             {
                 throw new COMException(exc.GetType().FullName + Message);
             }
-            catch (Exception exception2)
+            catch (Exception exception)
             {
-                throw new COMException(exception2.GetType().FullName + exception2.Message);
+                throw new COMException(exception.GetType().FullName + exception.Message);
             }
         }
 
@@ -407,9 +407,9 @@ namespace KNmPxicbBD
             {
                 throw new COMException(exc.GetType().FullName + "  " + Message);
             }
-            catch (Exception exception1)
+            catch (Exception exception)
             {
-                throw new COMException(exception1.GetType().FullName + "  " + exception1.Message);
+                throw new COMException(exception.GetType().FullName + "  " + exception.Message);
             }
         }
 
@@ -431,9 +431,9 @@ namespace KNmPxicbBD
             {
                 throw new COMException(exc.GetType().FullName + "  " + Message);
             }
-            catch (Exception exception1)
+            catch (Exception exception)
             {
-                throw new COMException(exception1.GetType().FullName + "  " + exception1.Message);
+                throw new COMException(exception.GetType().FullName + "  " + exception.Message);
             }
         }
 
@@ -463,9 +463,9 @@ namespace KNmPxicbBD
             {
                 throw new COMException(exc.GetType().FullName + "  " + Message);
             }
-            catch (Exception exception1)
+            catch (Exception exception)
             {
-                throw new COMException(exception1.GetType().FullName + "  " + exception1.Message);
+                throw new COMException(exception.GetType().FullName + "  " + exception.Message);
             }
         }
 
@@ -488,9 +488,9 @@ namespace KNmPxicbBD
             {
                 throw new COMException(exc.GetType().FullName + "  " + Message);
             }
-            catch (Exception exception1)
+            catch (Exception exception)
             {
-                throw new COMException(exception1.GetType().FullName + "  " + exception1.Message);
+                throw new COMException(exception.GetType().FullName + "  " + exception.Message);
             }
         }
 
@@ -513,9 +513,9 @@ namespace KNmPxicbBD
             {
                 throw new COMException(exc.GetType().FullName + "  " + Message);
             }
-            catch (Exception exception1)
+            catch (Exception exception)
             {
-                throw new COMException(exception1.GetType().FullName + "  " + exception1.Message);
+                throw new COMException(exception.GetType().FullName + "  " + exception.Message);
             }
         }
 
